@@ -23,6 +23,7 @@ namespace GlueRESTAPIClient.Tests
         public const string ACCESS_KEY = "tester-access-key";
         public const string ACCESS_SECRET = "tester-access-secret";
         public const string BEARER_TOKEN = "tester-bearer-token";
+        public const string OTHER_USER_ID = "d4f8a1c6-2e9b-4d3a-8f7c-0b5e9a2d6c13";
         public const string PROJECT_ID = "9c1d5e8a-3b7f-4c2e-a6d9-1f4b8e2c7a50";
         public const string MODEL_ID = "4e8b2d6f-9a3c-4f1e-b7d2-6c0a5e9f3b81";
 
@@ -41,7 +42,11 @@ namespace GlueRESTAPIClient.Tests
                 company = new { company_id = COMPANY_ID, company_name = "Test Company" },
                 api_key = API_KEY,
                 api_secret = API_SECRET,
-                users = new[] { new { user_id = USER_ID, login_name = LOGIN_NAME, password = PASSWORD, email = "tester@example.com", access_key = ACCESS_KEY, access_secret = ACCESS_SECRET, bearer_token = BEARER_TOKEN } },
+                users = new object[]
+                {
+                    new { user_id = USER_ID, login_name = LOGIN_NAME, password = PASSWORD, email = "tester@example.com", access_key = ACCESS_KEY, access_secret = ACCESS_SECRET, bearer_token = BEARER_TOKEN },
+                    new { user_id = OTHER_USER_ID, login_name = "colleague", password = "colleague-password", email = "colleague@example.com" }
+                },
                 projects = new[]
                 {
                     new
@@ -88,6 +93,12 @@ namespace GlueRESTAPIClient.Tests
             GlueRESTAPI client = NewClient();
             Assert.NotNull(client.security_login(LOGIN_NAME, PASSWORD));
             return client;
+        }
+
+        // The number of calls the stand-in has answered, read through the client itself
+        public long RequestCount()
+        {
+            return NewClient().system_status().request_count;
         }
 
         public string TempFile(string name)

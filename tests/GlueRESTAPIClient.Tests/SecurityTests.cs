@@ -67,13 +67,13 @@ namespace GlueRESTAPIClient.Tests
         public void Call_needing_a_token_before_login_sends_nothing()
         {
             GlueRESTAPI client = mGlue.NewClient();
-            long before = client.system_status().request_count;
+            long before = mGlue.RequestCount();
 
             Assert.Null(client.security_logout());
             Assert.False(client.APISuccess);
             Assert.Equal(GlueRESTAPIClient.Properties.Resources.ERROR_NO_AUTH_TOKEN, client.LastError);
 
-            Assert.Equal(before + 1, client.system_status().request_count);
+            Assert.Equal(before + 1, mGlue.RequestCount());
         }
 
         [Fact]

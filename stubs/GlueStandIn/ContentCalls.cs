@@ -68,11 +68,6 @@ namespace GlueStandIn
                 {
                     // A new version of an attachment, superseding the given one
                     Attachment previous = Found(model.attachments.FirstOrDefault(a => a.attachment_version_id == r["attachment_version_id"]), "Attachment version");
-                    if (r.File != null)
-                    {
-                        previous.bytes = r.File;
-                        previous.md5_checksum = Md5Hex(r.File);
-                    }
                     previous.attachment_version_id = GlueStore.NewId();
                     previous.selected_objects = r["selected_objects"];
                     return AttachmentInfo(previous);

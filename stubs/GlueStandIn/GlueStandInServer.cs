@@ -239,6 +239,7 @@ namespace GlueStandIn
                 throw new GlueException(403, "Invalid signature");
 
             string company = request["company_id"] != "" ? request["company_id"] : request["company_guid"];
+            // valid_company answers whether the company is known, so it is not refused for an unknown one
             if (company != "" && company != mStore.company.company_id && request.Call != "system/v1/valid_company")
                 throw new GlueException(403, "Unknown company_id: " + company);
 

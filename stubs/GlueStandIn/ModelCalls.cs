@@ -53,6 +53,12 @@ namespace GlueStandIn
             return Found(model.views.FirstOrDefault(v => v.view_id == view_id), "View " + view_id);
         }
 
+        // The model that holds the view named by the call
+        private Model ViewOwner(GlueRequest request)
+        {
+            return Found(mStore.LiveModels.FirstOrDefault(m => m.views.Any(v => v.view_id == Required(request, "view_id"))), "View " + request["view_id"]);
+        }
+
         private static JObject ViewNode(Model model, View view, bool withChildren)
         {
             JObject node = new JObject { { "view_id", view.view_id }, { "view_name", view.view_name }, { "parent_id", view.parent_id }, { "is_folder", view.is_folder } };
@@ -85,12 +91,9 @@ namespace GlueStandIn
             };
             mCalls["model/v2/info"] = r =>
             {
-                if (r["model_id"] == "")
-                {
-                    Model owner = Found(mStore.LiveModels.FirstOrDefault(m => m.versions.Any(v => v.version_id == r["version_id"])), "Version " + r["version_id"]);
-                    r.Args["model_id"] = owner.model_id;
-                }
-                Tuple<Project, Model> found = FindModel(r["model_id"]);
+                string model_id = r["model_id"] != "" ? r["model_id"]
+                    : Found(mStore.LiveModels.FirstOrDefault(m => m.versions.Any(v => v.version_id == r["version_id"])), "Version " + r["version_id"]).model_id;
+                Tuple<Project, Model> found = FindModel(model_id);
                 return ModelInfo(found.Item1, found.Item2, FindVersion(found.Item2, r["version_id"]));
             };
             mCalls["model/v1/list"] = r =>
@@ -196,7 +199,7 @@ namespace GlueStandIn
             };
             mCalls["model/v2/view_info"] = r =>
             {
-                Model model = Found(mStore.LiveModels.FirstOrDefault(m => m.views.Any(v => v.view_id == Required(r, "view_id"))), "View " + r["view_id"]);
+                Model model = ViewOwner(r);
                 return ViewNode(model, FindView(model, r["view_id"]), false).ToString(Formatting.None);
             };
             mCalls["model/v2/view_tree"] = r =>
@@ -208,7 +211,7 @@ namespace GlueStandIn
             mCalls["model/v1/view_update"] = r =>
             {
                 Me(r);
-                Model model = Found(mStore.LiveModels.FirstOrDefault(m => m.views.Any(v => v.view_id == Required(r, "view_id"))), "View " + r["view_id"]);
+                Model model = ViewOwner(r);
                 View view = FindView(model, r["view_id"]);
                 if (r["new_view_name"] != "")
                     view.view_name = r["new_view_name"];

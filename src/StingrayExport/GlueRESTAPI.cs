@@ -672,6 +672,7 @@ namespace Autodesk.Glue
             arguments += "&timestamp=" + HttpUtility.UrlEncode(uts.ToString());
             arguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(uts.ToString()));
             arguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            arguments += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
             arguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
             arguments += "&model_id=" + HttpUtility.UrlEncode(model_id);
             arguments += "&version_id=" + HttpUtility.UrlEncode(version_id);

@@ -87,6 +87,7 @@ namespace GlueStandIn
             };
             mCalls["model/v1/attachment"] = r =>
             {
+                Me(r);
                 Attachment attachment = Found(FindModelOnly(Required(r, "model_id")).attachments.FirstOrDefault(a => a.attachment_id == Required(r, "attachment_id") &&
                     (r["attachment_version_id"] == "" || a.attachment_version_id == r["attachment_version_id"])), "Attachment");
                 return new FileAnswer { Bytes = attachment.bytes, FileName = attachment.file_name };

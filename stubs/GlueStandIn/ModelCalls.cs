@@ -174,6 +174,7 @@ namespace GlueStandIn
             };
             mCalls["model/v1/thumbnail"] = r =>
             {
+                Me(r);
                 FindVersion(FindModelOnly(Required(r, "model_id")), r["version_id"]);
                 return Placeholder(r);
             };

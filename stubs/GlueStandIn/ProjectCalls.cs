@@ -236,6 +236,7 @@ namespace GlueStandIn
             };
             mCalls["project/v1/thumbnail"] = r =>
             {
+                Me(r);
                 Project project = FindProject(Required(r, "project_id"));
                 return new FileAnswer { Bytes = Found(project.thumbnail, "Thumbnail"), ContentType = "image/jpeg" };
             };

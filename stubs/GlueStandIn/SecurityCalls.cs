@@ -196,6 +196,7 @@ namespace GlueStandIn
             };
             mCalls["user/v1/icon"] = r =>
             {
+                Me(r);
                 Found(mStore.FindUser(r["user_id"], r["login_name"]), "User");
                 return Placeholder(r);
             };
@@ -217,6 +218,7 @@ namespace GlueStandIn
             };
             mCalls["project/v1/roster_export.csv"] = r =>
             {
+                Me(r);
                 StringBuilder csv = new StringBuilder("user_id,login_name,email,user_type,projects\n");
                 foreach (User user in mStore.users.Where(u => !u.deleted))
                 {

@@ -617,6 +617,7 @@ public partial class GlueRESTAPI
     querystring += "&timestamp="      + HttpUtility.UrlEncode(timestamp.ToString());
     querystring += "&sig="            + HttpUtility.UrlEncode(GenerateAPISignature(timestamp.ToString()));
     querystring += "&pretty="         + Convert.ToInt32(mPrettyResponse).ToString();
+    querystring += "&auth_token="     + HttpUtility.UrlEncode(mAuthToken);
     querystring += "&company_id="     + HttpUtility.UrlEncode(mCompanyID);
     querystring += "&model_id="       + HttpUtility.UrlEncode(model_id);
     querystring += "&attachment_id="  + HttpUtility.UrlEncode(attachment_id);

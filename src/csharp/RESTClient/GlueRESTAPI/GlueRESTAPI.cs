@@ -216,6 +216,8 @@ namespace Autodesk.Glue
             requestParams += "&sig=" + HttpUtility.UrlEncode(this.GenerateAPISignature(timestamp));
             //Add Pretty bool
             requestParams += "&pretty=" + Convert.ToInt32(this.mPrettyResponse).ToString();
+            //Add Auth Token
+            requestParams += "&auth_token="+HttpUtility.UrlEncode(this.mAuthToken);
             //Add Company ID
             requestParams += "&company_id="+HttpUtility.UrlEncode(this.mCompanyID).ToString();
             //Add Project ID

@@ -538,6 +538,7 @@ namespace Autodesk.Glue
             url_string += "&timestamp=" + HttpUtility.UrlEncode(unix_timestamp.ToString());
             url_string += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(unix_timestamp.ToString()));
             url_string += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            url_string += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
             url_string += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
             url_string += "&user_id=" + HttpUtility.UrlEncode(user_id);
             url_string += "&login_name=" + HttpUtility.UrlEncode(login_name);
@@ -819,6 +820,7 @@ namespace Autodesk.Glue
             url_string += "&timestamp=" + HttpUtility.UrlEncode(unix_timestamp.ToString());
             url_string += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(unix_timestamp.ToString()));
             url_string += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            url_string += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
             url_string += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
 
             // Setup complete, make the API call

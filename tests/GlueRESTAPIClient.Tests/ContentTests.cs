@@ -81,6 +81,11 @@ namespace GlueRESTAPIClient.Tests
             Assert.Equal("Ground", client.points_filter_list(model_id, saved.filter_id).filter_list[0].filter_name);
             Assert.NotNull(client.points_filter_delete(model_id, saved.filter_id));
             Assert.Empty(client.points_filter_list(model_id).filter_list);
+
+            // 20 MiB less a byte, padded with blank lines: counted in float, its 20 chunks would be taken for 21
+            string large = WriteText("large.xyz", "1 2 3\n".PadRight(20 * 1024 * 1024 - 1, '\n'));
+            Assert.Equal(1, (await client.points_upload(model_id, large, "replace")).point_count);
+            Assert.True(client.APISuccess, client.LastError);
         }
 
         private string WriteText(string name, string text)

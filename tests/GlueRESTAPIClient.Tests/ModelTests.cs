@@ -60,6 +60,10 @@ namespace GlueRESTAPIClient.Tests
             WebHeaderCollection headers = client.model_download_header(uploaded.model_id);
             Assert.Equal(bytes.Length.ToString(), headers["Content-Length"]);
             Assert.Contains("Tower.nwd", headers["Content-Disposition"]);
+
+            // 20 MiB less a byte: counted in float, its 20 chunks would be taken for 21
+            Assert.NotNull(await client.model_upload(project_id, "", WriteModel("Large.nwd", 20 * 1024 * 1024 - 1)));
+            Assert.True(client.APISuccess, client.LastError);
         }
 
         [Fact]

@@ -641,7 +641,7 @@ namespace Autodesk.Glue
             this.mCurrentOffset = 0;
 
             Int32 chunk_number = 1;
-            Int32 chunk_total = (Int32)((float)mUploadTotalSize / (float)MODEL_UPLOAD_CHUNK_SIZE);
+            Int32 chunk_total = (Int32)(mUploadTotalSize / MODEL_UPLOAD_CHUNK_SIZE);
 
             if ((mUploadTotalSize % MODEL_UPLOAD_CHUNK_SIZE) > 0)
             {

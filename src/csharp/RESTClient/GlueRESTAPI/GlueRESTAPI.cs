@@ -40,7 +40,7 @@ namespace Autodesk.Glue
             this.mCurrentOffset = 0;
 
             Int32 chunk_number = 1;
-            Int32 chunk_total = (Int32)((float)this.mUploadTotalSize / (float)POINT_UPLOAD_CHUNK_SIZE);
+            Int32 chunk_total = (Int32)(this.mUploadTotalSize / POINT_UPLOAD_CHUNK_SIZE);
             if (this.mUploadTotalSize % POINT_UPLOAD_CHUNK_SIZE > 0)
                 chunk_total++;
 

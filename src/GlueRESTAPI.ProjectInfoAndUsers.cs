@@ -21,7 +21,7 @@ namespace Autodesk.Glue
         /// <returns></returns>
         public project_info_response_v1 project_info(string project_id, int depth = -1, bool lightweight = false)
         {
-            string lType = "";
+            string lArguments = "";
             project_info_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -38,17 +38,17 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&depth=" + HttpUtility.UrlEncode(depth.ToString());
-            lType += (lightweight == true) ? "&lightweight=1" : "";
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&depth=" + HttpUtility.UrlEncode(depth.ToString());
+            lArguments += (lightweight == true) ? "&lightweight=1" : "";
 
             //We don't need to authorize call here, because only API key will be used for authorization. 
-            MakeAPICall("project/v1/info", lType, GlueHTTPConstants.HTTP_GET, GlueHTTPConstants.JSON);
+            MakeAPICall("project/v1/info", lArguments, GlueHTTPConstants.HTTP_GET, GlueHTTPConstants.JSON);
 
             if (mHttpStatusCode != HttpStatusCode.OK)
             {
@@ -96,7 +96,7 @@ namespace Autodesk.Glue
                                                   bool get_recent = false,
                                                   bool detailed = false)
         {
-            string lType = "";
+            string lArguments = "";
             project_list_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -107,26 +107,26 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&sterm=" + HttpUtility.UrlEncode(sterm);
-            lType += "&user_id=" + HttpUtility.UrlEncode(user_id);
-            lType += "&login_name=" + HttpUtility.UrlEncode(login_name);
-            lType += (page > 0) ? "&page=" + HttpUtility.UrlEncode(page.ToString()) : "";
-            lType += (page_size > 0) ? "&page_size=" + HttpUtility.UrlEncode(page_size.ToString()) : "";
-            lType += (show_all == true) ? "&show_all=1" : "";
-            lType += (get_recent == true) ? "&get_recent_data=1" : "";
-            lType += (detailed == true) ? "&detailed=1" : "";
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&sterm=" + HttpUtility.UrlEncode(sterm);
+            lArguments += "&user_id=" + HttpUtility.UrlEncode(user_id);
+            lArguments += "&login_name=" + HttpUtility.UrlEncode(login_name);
+            lArguments += (page > 0) ? "&page=" + HttpUtility.UrlEncode(page.ToString()) : "";
+            lArguments += (page_size > 0) ? "&page_size=" + HttpUtility.UrlEncode(page_size.ToString()) : "";
+            lArguments += (show_all == true) ? "&show_all=1" : "";
+            lArguments += (get_recent == true) ? "&get_recent_data=1" : "";
+            lArguments += (detailed == true) ? "&detailed=1" : "";
 
             //2016-09-23 - sorting support via API
-            lType += "&sort=" + HttpUtility.UrlEncode(sort);
+            lArguments += "&sort=" + HttpUtility.UrlEncode(sort);
 
             //We don't need to authorize call here, because API key authorization will be used. 
             MakeAPICall("project/v1/list",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_GET,
                         GlueHTTPConstants.JSON);
 
@@ -173,7 +173,7 @@ namespace Autodesk.Glue
                                                                string message,
                                                                string context_model_id = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_notice_send_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -191,21 +191,21 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&user_id_list=" + HttpUtility.UrlEncode(user_id_list);
-            lType += "&action_id_list=" + HttpUtility.UrlEncode(action_id_list);
-            lType += "&message=" + HttpUtility.UrlEncode(message);
-            lType += "&context_model_id=" + HttpUtility.UrlEncode((context_model_id == null) ? "" : context_model_id);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&user_id_list=" + HttpUtility.UrlEncode(user_id_list);
+            lArguments += "&action_id_list=" + HttpUtility.UrlEncode(action_id_list);
+            lArguments += "&message=" + HttpUtility.UrlEncode(message);
+            lArguments += "&context_model_id=" + HttpUtility.UrlEncode((context_model_id == null) ? "" : context_model_id);
 
             //We need to post lig keys because mAuthToken isn't empty.
             MakeAPICall("project/v1/notice_send",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_POST,
                         GlueHTTPConstants.JSON);
 
@@ -254,7 +254,7 @@ namespace Autodesk.Glue
                                                    bool get_folder_structure = false,
                                                    bool get_basic_info_only = false)
         {
-            string lType = "";
+            string lArguments = "";
             project_tree_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -271,21 +271,21 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID);
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&folder_id=" + HttpUtility.UrlEncode(folder_id);
-            lType += "&depth=" + HttpUtility.UrlEncode(depth.ToString());
-            lType += (lightweight == true) ? "&lightweight=1" : "";
-            lType += (get_folder_structure == true) ? "&get_folder_structure=1" : "";
-            lType += (get_basic_info_only == true) ? "&get_basic_info_only=1" : "";
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID);
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&folder_id=" + HttpUtility.UrlEncode(folder_id);
+            lArguments += "&depth=" + HttpUtility.UrlEncode(depth.ToString());
+            lArguments += (lightweight == true) ? "&lightweight=1" : "";
+            lArguments += (get_folder_structure == true) ? "&get_folder_structure=1" : "";
+            lArguments += (get_basic_info_only == true) ? "&get_basic_info_only=1" : "";
 
             //We don't need to authorize call here, because only API key will be used for authorization. 
             MakeAPICall("project/v1/tree",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_GET,
                         GlueHTTPConstants.JSON);
 
@@ -336,7 +336,7 @@ namespace Autodesk.Glue
                                                        string value_currency = "",
                                                        string nwVersion = "Nwd2015")
         {
-            string lType = "";
+            string lArguments = "";
             project_update_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -353,24 +353,24 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
-            lType += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken);
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID);
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&new_cmic_company_code=" + HttpUtility.UrlEncode(cmic_company_code);
-            lType += "&new_cmic_project_code=" + HttpUtility.UrlEncode(cmic_project_code);
-            lType += "&new_cw_project_code=" + HttpUtility.UrlEncode(cw_project_code);
-            lType += (value_number > 0) ? "&value_number=" + HttpUtility.UrlEncode(value_number.ToString()) : "";
-            lType += (!string.IsNullOrEmpty(value_currency)) ? "&value_currency=" + HttpUtility.UrlEncode(value_currency) : "";
-            lType += "&navisworks_version=" + HttpUtility.UrlEncode(nwVersion);
+            lArguments += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken);
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID);
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&new_cmic_company_code=" + HttpUtility.UrlEncode(cmic_company_code);
+            lArguments += "&new_cmic_project_code=" + HttpUtility.UrlEncode(cmic_project_code);
+            lArguments += "&new_cw_project_code=" + HttpUtility.UrlEncode(cw_project_code);
+            lArguments += (value_number > 0) ? "&value_number=" + HttpUtility.UrlEncode(value_number.ToString()) : "";
+            lArguments += (!string.IsNullOrEmpty(value_currency)) ? "&value_currency=" + HttpUtility.UrlEncode(value_currency) : "";
+            lArguments += "&navisworks_version=" + HttpUtility.UrlEncode(nwVersion);
 
             //We need to post lig keys because mAuthToken isn't empty.
             MakeAPICall("project/v1/update",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_POST,
                         GlueHTTPConstants.JSON);
 
@@ -411,7 +411,7 @@ namespace Autodesk.Glue
         /// <returns></returns>
         public project_users_response_v1 project_users(string project_id, string user_type = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_users_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -429,16 +429,16 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&user_type=" + HttpUtility.UrlEncode(user_type);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&user_type=" + HttpUtility.UrlEncode(user_type);
 
             MakeAPICall("project/v1/users",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_GET,
                         GlueHTTPConstants.JSON);
 
@@ -480,7 +480,7 @@ namespace Autodesk.Glue
                                                              string user_id = "",
                                                              string login_name = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_user_add_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -498,19 +498,19 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&user_id=" + HttpUtility.UrlEncode(user_id);
-            lType += "&login_name=" + HttpUtility.UrlEncode(login_name);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&user_id=" + HttpUtility.UrlEncode(user_id);
+            lArguments += "&login_name=" + HttpUtility.UrlEncode(login_name);
 
             //We need to post lig keys because mAuthToken isn't empty.
             MakeAPICall("project/v1/user/add",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_POST,
                         GlueHTTPConstants.JSON);
 
@@ -552,7 +552,7 @@ namespace Autodesk.Glue
                                                                    string user_id = "",
                                                                    string login_name = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_user_delete_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -570,19 +570,19 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&user_id=" + HttpUtility.UrlEncode(user_id);
-            lType += "&login_name=" + HttpUtility.UrlEncode(login_name);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&user_id=" + HttpUtility.UrlEncode(user_id);
+            lArguments += "&login_name=" + HttpUtility.UrlEncode(login_name);
 
             //We need to post lig keys because mAuthToken isn't empty.
             MakeAPICall("project/v1/user/delete",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_POST,
                         GlueHTTPConstants.JSON);
 
@@ -624,7 +624,7 @@ namespace Autodesk.Glue
                                                                                                           string proxy_user_id = "",
                                                                                                           string proxy_login_name = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_user_notification_get_settings_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -642,17 +642,17 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&proxy_user_id=" + HttpUtility.UrlEncode(proxy_user_id);
-            lType += "&proxy_login_name=" + HttpUtility.UrlEncode(proxy_login_name);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&proxy_user_id=" + HttpUtility.UrlEncode(proxy_user_id);
+            lArguments += "&proxy_login_name=" + HttpUtility.UrlEncode(proxy_login_name);
 
             MakeAPICall("project/v1/user/notification/get_settings",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_GET,
                         GlueHTTPConstants.JSON);
 
@@ -699,7 +699,7 @@ namespace Autodesk.Glue
                                                                            string proxy_login_name = "",
                                                                            string model_id = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_user_notification_list_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -717,24 +717,24 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&proxy_user_id=" + HttpUtility.UrlEncode(proxy_user_id);
-            lType += "&proxy_login_name=" + HttpUtility.UrlEncode(proxy_login_name);
-            lType += "&page_size=" + HttpUtility.UrlEncode(page_size.ToString());
-            lType += "&page=" + HttpUtility.UrlEncode(page.ToString());
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&proxy_user_id=" + HttpUtility.UrlEncode(proxy_user_id);
+            lArguments += "&proxy_login_name=" + HttpUtility.UrlEncode(proxy_login_name);
+            lArguments += "&page_size=" + HttpUtility.UrlEncode(page_size.ToString());
+            lArguments += "&page=" + HttpUtility.UrlEncode(page.ToString());
 
             if (!string.IsNullOrEmpty(model_id))
             {
-                lType += "&model_id=" + HttpUtility.UrlEncode(model_id);
+                lArguments += "&model_id=" + HttpUtility.UrlEncode(model_id);
             }
 
             MakeAPICall("project/v1/user/notification/list",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_GET,
                         GlueHTTPConstants.JSON);
 
@@ -778,7 +778,7 @@ namespace Autodesk.Glue
                                                                                                           string proxy_user_id = "",
                                                                                                           string proxy_login_name = "")
         {
-            string lType = "";
+            string lArguments = "";
             project_user_notification_get_settings_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig())
@@ -796,20 +796,20 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
-            lType += "&project_id=" + HttpUtility.UrlEncode(project_id);
-            lType += "&proxy_user_id=" + HttpUtility.UrlEncode(proxy_user_id);
-            lType += "&proxy_login_name=" + HttpUtility.UrlEncode(proxy_login_name);
-            lType += "&nsettings=" + HttpUtility.UrlEncode(nsettings);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&auth_token=" + HttpUtility.UrlEncode(mAuthToken).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID).ToString();
+            lArguments += "&project_id=" + HttpUtility.UrlEncode(project_id);
+            lArguments += "&proxy_user_id=" + HttpUtility.UrlEncode(proxy_user_id);
+            lArguments += "&proxy_login_name=" + HttpUtility.UrlEncode(proxy_login_name);
+            lArguments += "&nsettings=" + HttpUtility.UrlEncode(nsettings);
 
             //We need to post lig keys because mAuthToken isn't empty.
             MakeAPICall("project/v1/user/notification/set_settings",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_POST,
                         GlueHTTPConstants.JSON);
 
@@ -851,7 +851,7 @@ namespace Autodesk.Glue
                                                                string access_secret,
                                                                string invitation_id)
         {
-            string lType = "";
+            string lArguments = "";
             security_activate_response_v1 lRetVal = null;
 
             if (!ValidRESTConfig(false))
@@ -871,18 +871,18 @@ namespace Autodesk.Glue
             string lTimestamp = GetUNIXEpochTimestamp().ToString();
 
             // Add all the get parameters
-            lType += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
-            lType += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
-            lType += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
-            lType += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
-            lType += "&company_id=" + HttpUtility.UrlEncode(mCompanyID);
-            lType += "&access_key=" + HttpUtility.UrlEncode(access_key);
-            lType += "&access_secret=" + HttpUtility.UrlEncode(access_secret);
-            lType += "&invitation_id=" + HttpUtility.UrlEncode(invitation_id);
+            lArguments += "api_key=" + HttpUtility.UrlEncode(mAPIKey);
+            lArguments += "&timestamp=" + HttpUtility.UrlEncode(lTimestamp);
+            lArguments += "&sig=" + HttpUtility.UrlEncode(GenerateAPISignature(lTimestamp));
+            lArguments += "&pretty=" + Convert.ToInt32(mPrettyResponse).ToString();
+            lArguments += "&company_id=" + HttpUtility.UrlEncode(mCompanyID);
+            lArguments += "&access_key=" + HttpUtility.UrlEncode(access_key);
+            lArguments += "&access_secret=" + HttpUtility.UrlEncode(access_secret);
+            lArguments += "&invitation_id=" + HttpUtility.UrlEncode(invitation_id);
 
             //Activate is authorized with api key only. If sig and api_key match nothing else will be send.
             MakeAPICall("security/v1/activate",
-                        lType,
+                        lArguments,
                         GlueHTTPConstants.HTTP_POST,
                         GlueHTTPConstants.JSON,
                         false); //this is because auth token shouldn't be send at all.

@@ -75,17 +75,17 @@ public partial class GlueRESTAPI
   {
 
     string querystring = "";
-    action_add_response_v1 am = null;
+    action_add_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Check for mandatory parameters
     if (String.IsNullOrEmpty(subject) || String.IsNullOrEmpty(project_id))
     {
       mLastError = Resources.ERROR_INVALID_CALL_PARAMETERS;
-      return am;
+      return result;
     }
 
     // Construct the query string
@@ -110,13 +110,13 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
@@ -124,7 +124,7 @@ public partial class GlueRESTAPI
       // The default attributes in a data contract are case sensitive, so standard
       // serialization is used here instead of the DataContractJsonSerializer class.
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<action_add_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<action_add_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -133,23 +133,23 @@ public partial class GlueRESTAPI
       mLastError = Resources.ERROR_PARSE + ex.Message;
       // Deserialization failed
     }
-    return am;
+    return result;
   }
   // Returns information about action events.
   public action_info action_info(string action_id)
   {
     string querystring = "";
-    action_info am = null;
+    action_info result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Check for mandatory parameters
     if (String.IsNullOrEmpty(action_id))
     {
       mLastError = Resources.ERROR_INVALID_CALL_PARAMETERS;
-      return am;
+      return result;
     }
 
     // Construct the query string
@@ -169,19 +169,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<action_info>(mHttpResponseBody);
+      result = jsondec.Deserialize<action_info>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -189,18 +189,18 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
   // Queries for actions based on certain parameters.
   public action_search_response_v1 action_search(string project_id = "", string model_id = "", string user_id = "", string login_name = "",
                                                   string type = "", string created_after = "", int page = -1, int page_size = -1, string subjects = "") 
   {
     string querystring = "";
-    action_search_response_v1 am = null;
+    action_search_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Construct the query string
     Int64 timestamp = GetUNIXEpochTimestamp();
@@ -218,9 +218,9 @@ public partial class GlueRESTAPI
     querystring += "&created_after="  + HttpUtility.UrlEncode(created_after);
 
     if (page > 0)
-      querystring += "&page="         + HttpUtility.UrlEncode((page).ToString());
+      querystring += "&page="         + HttpUtility.UrlEncode(page.ToString());
     if (page_size > 0)
-      querystring += "&page_size="    + HttpUtility.UrlEncode((page_size).ToString());
+      querystring += "&page_size="    + HttpUtility.UrlEncode(page_size.ToString());
 
     // Make the call
     MakeAPICall("action/v1/search", querystring, 
@@ -230,19 +230,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<action_search_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<action_search_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -250,23 +250,23 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
   // Returns information about a specific metric. 
   public analytics_metric_response_v1 analytics_metric(string metric, string metric_company = "", string scope = "", string start_date = "", string end_date = "") 
   {
     string querystring = "";
-    analytics_metric_response_v1 am = null;
+    analytics_metric_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Check for mandatory parameters
     if (String.IsNullOrEmpty(metric))
     {
       mLastError = Resources.ERROR_INVALID_CALL_PARAMETERS;
-      return am;
+      return result;
     }
 
     // Construct the query string
@@ -290,19 +290,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<analytics_metric_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<analytics_metric_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -310,17 +310,17 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
   // Returns data relevant to project level information. 
   public analytics_project_response_v1 analytics_project(string metrics = "", string metric_company = "", string start_date = "", string end_date = "") 
   {
     string querystring = "";
-    analytics_project_response_v1 am = null;
+    analytics_project_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Construct the query string
     Int64 timestamp = GetUNIXEpochTimestamp();
@@ -342,19 +342,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<analytics_project_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<analytics_project_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -362,17 +362,17 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
   // Returns data relevant to tenant level information. 
   public analytics_tenant_response_v1 analytics_tenant(string metric_company = "")
   {
     string querystring = "";
-    analytics_tenant_response_v1 am = null;
+    analytics_tenant_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Construct the query string
     Int64 timestamp = GetUNIXEpochTimestamp();
@@ -391,19 +391,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<analytics_tenant_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<analytics_tenant_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -411,24 +411,24 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
 
   // Aggregate the data of a model.
   public model_aggregate_response_v1 model_aggregate(string model_id)
   {
     string querystring = "";
-    model_aggregate_response_v1 am = null;
+    model_aggregate_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Check for mandatory parameters
     if (String.IsNullOrEmpty(model_id))
     {
       mLastError = Resources.ERROR_INVALID_CALL_PARAMETERS;
-      return am;
+      return result;
     }
 
     // Construct the query string
@@ -449,19 +449,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<model_aggregate_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<model_aggregate_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -469,24 +469,24 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
 
   // Returns a list of objects in a model that have BIM 360 field integrated attachments.
   public model_attachments_response_v1 model_attachments(string model_id, string version_id = "")
   {
     string querystring = "";
-    model_attachments_response_v1 am = null;
+    model_attachments_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Check for mandatory parameters
     if (String.IsNullOrEmpty(model_id))
     {
       mLastError = Resources.ERROR_INVALID_CALL_PARAMETERS;
-      return am;
+      return result;
     }
 
     // Construct the query string
@@ -507,19 +507,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<model_attachments_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<model_attachments_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -527,7 +527,7 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
 
   // Allows for deletion of an attachment in the model.
@@ -535,17 +535,17 @@ public partial class GlueRESTAPI
                                                                string attachment_version_id = "", string object_path_id = "")
   {
     string querystring = "";
-    model_attachment_delete_response_v1 am = null;
+    model_attachment_delete_response_v1 result = null;
 
     // Is the REST config valid? Authentication Token is required here. 
     if (!ValidRESTConfig(true, true))
-      return am;
+      return result;
 
     // Check for mandatory parameters
     if (String.IsNullOrEmpty(model_id) || String.IsNullOrEmpty(attachment_id))
     {
       mLastError = Resources.ERROR_INVALID_CALL_PARAMETERS;
-      return am;
+      return result;
     }
 
     // Construct the query string
@@ -572,19 +572,19 @@ public partial class GlueRESTAPI
     if (mHttpStatusCode != HttpStatusCode.OK)
     {
       mAPISuccess = false;
-      return am;
+      return result;
     }
     // We should have a response, if not this is an error condition.
     if (String.IsNullOrEmpty(mHttpResponseBody))
     {
       mLastError = Resources.ERROR_EMPTY_RESPONSE;
-      return am;
+      return result;
     }
     try
     {
       // See description in the action_add API call for the serializer choice
       JavaScriptSerializer jsondec = new JavaScriptSerializer();
-      am = jsondec.Deserialize<model_attachment_delete_response_v1>(mHttpResponseBody);
+      result = jsondec.Deserialize<model_attachment_delete_response_v1>(mHttpResponseBody);
       mAPISuccess = true;
     }
     catch (Exception ex)
@@ -592,7 +592,7 @@ public partial class GlueRESTAPI
       mAPISuccess = false;
       mLastError = Resources.ERROR_PARSE + ex.Message;
     }
-    return am;
+    return result;
   }
 
   // Download an attachment file making the call.  

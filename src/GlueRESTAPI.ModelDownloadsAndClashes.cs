@@ -84,8 +84,7 @@ namespace Autodesk.Glue
                 multipartData.Params.Add(new PostDataParam("model_id", HttpUtility.UrlEncode(model_id), PostDataParamType.Field));
                 multipartData.Params.Add(new PostDataParam("selected_objects", HttpUtility.UrlEncode(selected_objects_json_string), PostDataParamType.Field));
                 multipartData.Params.Add(new PostDataParam("attachment_version_id", HttpUtility.UrlEncode(attachment_version_id), PostDataParamType.Field));
-                int uts = GetUNIXEpochTimestamp();
-                var uts_string = uts.ToString();
+                var uts_string = GetUNIXEpochTimestamp().ToString();
                 multipartData.Params.Add(new PostDataParam("api_key", HttpUtility.UrlEncode(mAPIKey), PostDataParamType.Field));
                 multipartData.Params.Add(new PostDataParam("timestamp", HttpUtility.UrlEncode(uts_string), PostDataParamType.Field));
                 multipartData.Params.Add(new PostDataParam("sig", HttpUtility.UrlEncode(GenerateAPISignature(uts_string)), PostDataParamType.Field));
@@ -129,8 +128,7 @@ namespace Autodesk.Glue
                     multipartData.Params.Add(new PostDataParam("model_id", HttpUtility.UrlEncode(model_id), PostDataParamType.Field));
                     multipartData.Params.Add(new PostDataParam("selected_objects", HttpUtility.UrlEncode(selected_objects_json_string), PostDataParamType.Field));
                     multipartData.Params.Add(new PostDataParam("attachment_version_id", HttpUtility.UrlEncode(attachment_version_id), PostDataParamType.Field));
-                    int uts = GetUNIXEpochTimestamp();
-                    var uts_string = uts.ToString();
+                    var uts_string = GetUNIXEpochTimestamp().ToString();
                     multipartData.Params.Add(new PostDataParam("api_key", HttpUtility.UrlEncode(mAPIKey), PostDataParamType.Field));
                     multipartData.Params.Add(new PostDataParam("timestamp", HttpUtility.UrlEncode(uts_string), PostDataParamType.Field));
                     multipartData.Params.Add(new PostDataParam("sig", HttpUtility.UrlEncode(GenerateAPISignature(uts_string)), PostDataParamType.Field));

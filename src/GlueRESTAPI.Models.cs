@@ -411,7 +411,7 @@ namespace Autodesk.Glue
         public model_equipment_set_response model_sets(String model_id, String version_id = "")
         {
             String postData = "";
-            model_equipment_set_response retVal = null; ;
+            model_equipment_set_response retVal = null;
 
 
             if (!ValidRESTConfig())

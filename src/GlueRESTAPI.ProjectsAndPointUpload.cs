@@ -18,7 +18,7 @@ namespace Autodesk.Glue
         //##########################
         //##########################
         //### Point cloud upload ###
-        public async System.Threading.Tasks.Task<points_upload_response_v1> points_upload (string model_id, string point_file_on_disk, string mode, Action<string, int> aCallback = null)
+        public async Task<points_upload_response_v1> points_upload (string model_id, string point_file_on_disk, string mode, Action<string, int> aCallback = null)
         {
             //Is the REST API Client Ready?
             if (!ValidRESTConfig (useAuthToken:true, useCompanyID:true)) 
@@ -79,8 +79,7 @@ namespace Autodesk.Glue
                 pData.Params.Add(new PostDataParam("mode", mode, PostDataParamType.Field));
 
                 //Generate the required call timestamp and signature for authentication
-                int epoch = this.GetUNIXEpochTimestamp ();
-                string timestamp = epoch.ToString ();
+                string timestamp = this.GetUNIXEpochTimestamp ().ToString ();
                 
                 //Add API Key
                 pData.Params.Add(new PostDataParam("api_key", HttpUtility.UrlEncode(mAPIKey), PostDataParamType.Field));
@@ -698,7 +697,7 @@ namespace Autodesk.Glue
         //######################################
         //### Project Thumbnail Update/Delete ###
             
-        public async System.Threading.Tasks.Task<project_thumbnail_upload_response_v1> project_thumbnail_update(string project_id, string file_on_disk, bool delete=false)
+        public async Task<project_thumbnail_upload_response_v1> project_thumbnail_update(string project_id, string file_on_disk, bool delete=false)
         {                           
             //Do not allow thumbnail upload / delete while another is active
             if (this.mUploadRequest != null) {
@@ -803,7 +802,7 @@ namespace Autodesk.Glue
             
             //There should be 1 chunk only
             Int32 chunk_number = 1;
-            Int32 chunk_total = (Int32)((float)this.mUploadTotalSize / (float)THUMBNAIL_MAX_SIZE);
+            Int32 chunk_total = (Int32)(this.mUploadTotalSize / THUMBNAIL_MAX_SIZE);
             if (this.mUploadTotalSize % THUMBNAIL_MAX_SIZE > 0)
                 chunk_total++;
 

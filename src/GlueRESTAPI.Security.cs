@@ -11,8 +11,7 @@ namespace Autodesk.Glue
     {
         public security_authenticate_response_v1 security_authenticate2(String bearer_token, String product = "", bool more_details = false)
         {
-            String data;
-            data = "";
+            String data = "";
             security_authenticate_response_v1 ret = null;
             String secureTimestamp;
 
@@ -72,8 +71,7 @@ namespace Autodesk.Glue
 
         public security_authenticate_response_v1 security_authenticate(String access_key, String access_secret, String product = "", bool more_details = false)
         {
-            String data;
-            data = "";
+            String data = "";
             security_authenticate_response_v1 ret = null;
             String secureTimestamp;
 
@@ -133,8 +131,7 @@ namespace Autodesk.Glue
 
         public security_authenticate_response_v1 security_authenticate_by_signed_header(String signedHeader, String product = "", bool more_details = false)
         {
-            String data;
-            data = "";
+            String data = "";
             security_authenticate_response_v1 ret = null;
             String secureTimestamp;
 
@@ -192,8 +189,7 @@ namespace Autodesk.Glue
         
         public company_update_response_v1 security_company_update(String new_company_name)
         {
-            String data;
-            data = "";
+            String data = "";
             company_update_response_v1 ret = null;
             String secureTimestamp;
 
@@ -238,8 +234,7 @@ namespace Autodesk.Glue
 
         public security_generate_offline_token_response_v1 security_generate_offline_token(String requestId, String userEnvironment)
         {
-            String data;
-            data = "";
+            String data = "";
             security_generate_offline_token_response_v1 ret = null;
             String secureTimestamp;
 
@@ -285,8 +280,7 @@ namespace Autodesk.Glue
 
         public security_disable_response_v1 security_disable(String proxy_user_id = "", String proxy_login_name = "")
         {
-            String data;
-            data = "";
+            String data = "";
             security_disable_response_v1 ret = null;
             String secureTimestamp;
 
@@ -331,8 +325,7 @@ namespace Autodesk.Glue
         }
         public security_enable_response_v1 security_enable(String proxy_user_id = "", String proxy_login_name = "")
         {
-            String data;
-            data = "";
+            String data = "";
             security_enable_response_v1 ret = null;
             String secureTimestamp;
 
@@ -377,8 +370,7 @@ namespace Autodesk.Glue
         }
         public security_invite_response_v1 security_invite(String email, GlueUserTypes user_type = GlueUserTypes.Full, bool send_email = true, String message = "", IEnumerable<String> projectIds = null)
         {
-            String data;
-            data = "";
+            String data = "";
             security_invite_response_v1 ret = null;
             String secureTimestamp;
 
@@ -444,8 +436,7 @@ namespace Autodesk.Glue
         }
         public security_invite_repeat_response_v1 security_invite_repeat(String proxy_user_id, bool send_email = true, String email = "", IEnumerable<String> projectIds = null)
         {
-            String data;
-            data = "";
+            String data = "";
             security_invite_repeat_response_v1 ret = null;
             String secureTimestamp;
 
@@ -508,8 +499,7 @@ namespace Autodesk.Glue
 
         public security_logout_response_v1 security_logout()
         {
-            String data;
-            data = "";
+            String data = "";
             security_logout_response_v1 ret = null;
             String secureTimestamp;
 
@@ -553,8 +543,7 @@ namespace Autodesk.Glue
 
         public security_login_response_v1 security_login(String login_name, String password)
         {
-            String data;
-            data = "";
+            String data = "";
             security_login_response_v1 ret = null;
             String secureTimestamp;
 
@@ -605,8 +594,7 @@ namespace Autodesk.Glue
         }
         public user_company_list security_validate(String login_name, String password, bool more_details_bool = false)
         {
-            String data;
-            data = "";
+            String data = "";
             user_company_list ret = null;
             String secureTimestamp;
             String more_details;
@@ -659,8 +647,7 @@ namespace Autodesk.Glue
 
         public system_apikey_response_v1 system_apikey()
         {
-            String data;
-            data = "";
+            String data = "";
             system_apikey_response_v1 ret = null;
             String secureTimestamp;
 

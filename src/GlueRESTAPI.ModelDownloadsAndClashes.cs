@@ -62,6 +62,11 @@ namespace Autodesk.Glue
             DateTime startTime = DateTime.Now;
 
             mUploadTotalSize = new FileInfo(attachment_file_on_disk).Length;
+            if (mUploadTotalSize == 0 && string.IsNullOrEmpty(attachment_version_id))
+            {
+                mLastError = Properties.Resources.ERROR_INVALID_CALL_PARAMETERS;
+                return null;
+            }
 
             long sentCounter = 0;
             mCurrentOffset = 0;
@@ -157,7 +162,7 @@ namespace Autodesk.Glue
 
                     if (aCallback != null)
                     {
-                        percComplete = (int)(100.00 * (((double)mCurrentOffset) / ((double)mUploadTotalSize)));
+                        percComplete = (int)(100.00 * (((double)(mCurrentOffset + bytesToSend)) / ((double)mUploadTotalSize)));
                         aCallback(GlueCallbackTypeConstants.PROGRESS, percComplete);
                     }
 

@@ -637,6 +637,12 @@ namespace Autodesk.Glue
             FileInfo mdlFileInfo = new FileInfo(model_file_on_disk);
             this.mUploadTotalSize = mdlFileInfo.Length;
 
+            if (this.mUploadTotalSize == 0)
+            {
+                this.mLastError = GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS;
+                return null;
+            }
+
             Int64 sentCounter = 0;
             this.mCurrentOffset = 0;
 
@@ -776,15 +782,13 @@ namespace Autodesk.Glue
 
             try
             {
-                FileStream fileStream = new FileStream(aFileName, FileMode.Open, FileAccess.Read);
-                fileStream.Seek(aOffset, SeekOrigin.Begin);
+                using (FileStream fileStream = new FileStream(aFileName, FileMode.Open, FileAccess.Read))
+                {
+                    fileStream.Seek(aOffset, SeekOrigin.Begin);
 
-                BinaryReader binReader = new BinaryReader(fileStream);
-                buffer = binReader.ReadBytes((Int32)aSize);
-
-                fileStream.Close();
-                fileStream.Dispose();
-                binReader.Close();
+                    BinaryReader binReader = new BinaryReader(fileStream);
+                    buffer = binReader.ReadBytes((Int32)aSize);
+                }
             }
             catch (Exception ex)
             {
@@ -799,10 +803,12 @@ namespace Autodesk.Glue
         {
             try
             {
-                FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-                System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                byte[] retVal = md5.ComputeHash(file);
-                file.Close();
+                byte[] retVal;
+                using (FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
+                    retVal = md5.ComputeHash(file);
+                }
 
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 for (int i = 0; i < retVal.Length; i++)

@@ -36,6 +36,10 @@ namespace Autodesk.Glue
 
 
             this.mUploadTotalSize = new FileInfo (point_file_on_disk).Length;
+            if (this.mUploadTotalSize == 0) {
+                this.mLastError = GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS;
+                return null;
+            }
             Int64 sentCounter = 0;
             this.mCurrentOffset = 0;
 
@@ -112,7 +116,7 @@ namespace Autodesk.Glue
 
                 //Update Progressbar
                 if (aCallback != null) {
-                    percentageSent = (Int32)(100 * ((double)this.mCurrentOffset / (double)this.mUploadTotalSize));
+                    percentageSent = (Int32)(100 * ((double)(this.mCurrentOffset + bytesToSend) / (double)this.mUploadTotalSize));
                     aCallback (GlueCallbackTypeConstants.PROGRESS, percentageSent);
                 }
 
@@ -789,6 +793,10 @@ namespace Autodesk.Glue
             FileInfo fInfo = new FileInfo (file_on_disk);
             if (fInfo.Length > THUMBNAIL_MAX_SIZE) {
                 this.mLastError = GlueRESTAPIClient.Properties.Resources.ERROR_THUMBNAIL_TOO_LARGE;
+                return null;
+            }
+            if (fInfo.Length == 0) {
+                this.mLastError = GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS;
                 return null;
             }
 

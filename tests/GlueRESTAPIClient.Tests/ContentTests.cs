@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -29,8 +30,10 @@ namespace GlueRESTAPIClient.Tests
             byte[] bytes = Enumerable.Range(0, 1536 * 1024).Select(i => (byte)(i % 251)).ToArray();
             File.WriteAllBytes(file, bytes);
 
-            model_attachment_upload_response_v1 uploaded = await client.attachment_upload(model_id, file, "[\"1/2\"]");
+            List<int> progress = new List<int>();
+            model_attachment_upload_response_v1 uploaded = await client.attachment_upload(model_id, file, "[\"1/2\"]", aCallback: (type, percent) => progress.Add(percent));
             Assert.True(client.APISuccess, client.LastError);
+            Assert.Equal(new[] { 0, 66, 100, 100 }, progress);
             Assert.Equal("report.pdf", uploaded.file_name);
             Assert.Equal(uploaded.attachment_id, Assert.Single(client.model_attachments(model_id).attachment_list).attachment_id);
 
@@ -47,6 +50,9 @@ namespace GlueRESTAPIClient.Tests
 
             Assert.Equal(uploaded.attachment_id, client.attachment_delete(model_id, uploaded.attachment_id).attachment_id);
             Assert.Empty(client.model_attachments(model_id).attachment_list);
+
+            Assert.Null(await client.attachment_upload(model_id, WriteText("empty.pdf", ""), "[\"1/2\"]"));
+            Assert.Equal(GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS, client.LastError);
         }
 
         [Fact]
@@ -60,8 +66,10 @@ namespace GlueRESTAPIClient.Tests
             string file = WriteText("scan.xyz", text.ToString());
             Assert.True(new FileInfo(file).Length > 1024 * 1024);
 
-            points_upload_response_v1 uploaded = await client.points_upload(model_id, file, "replace");
+            List<int> progress = new List<int>();
+            points_upload_response_v1 uploaded = await client.points_upload(model_id, file, "replace", (type, percent) => progress.Add(percent));
             Assert.True(client.APISuccess, client.LastError);
+            Assert.Equal(new[] { 0, (int)(100.0 * 1024 * 1024 / new FileInfo(file).Length), 100, 100 }, progress);
             Assert.Equal(100000, uploaded.point_count);
 
             points_filter_values_response_v1 values = client.points_filter_values(model_id);
@@ -86,6 +94,9 @@ namespace GlueRESTAPIClient.Tests
             string large = WriteText("large.xyz", "1 2 3\n".PadRight(20 * 1024 * 1024 - 1, '\n'));
             Assert.Equal(1, (await client.points_upload(model_id, large, "replace")).point_count);
             Assert.True(client.APISuccess, client.LastError);
+
+            Assert.Null(await client.points_upload(model_id, WriteText("empty.xyz", ""), "replace"));
+            Assert.Equal(GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS, client.LastError);
         }
 
         private string WriteText(string name, string text)

@@ -64,6 +64,10 @@ namespace GlueRESTAPIClient.Tests
             // 20 MiB less a byte: counted in float, its 20 chunks would be taken for 21
             Assert.NotNull(await client.model_upload(project_id, "", WriteModel("Large.nwd", 20 * 1024 * 1024 - 1)));
             Assert.True(client.APISuccess, client.LastError);
+
+            // an empty file sends no chunk, so there is no answer of its own to read
+            Assert.Null(await client.model_upload(project_id, "", WriteModel("Empty.nwd", 0)));
+            Assert.Equal(GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS, client.LastError);
         }
 
         [Fact]

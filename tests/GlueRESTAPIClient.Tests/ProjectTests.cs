@@ -137,7 +137,7 @@ namespace GlueRESTAPIClient.Tests
         }
 
         [Fact]
-        public async Task Thumbnail_too_large_or_missing_is_refused_without_a_request()
+        public async Task Thumbnail_too_large_missing_or_empty_is_refused_without_a_request()
         {
             GlueRESTAPI client = mGlue.SignedInClient();
             string large = mGlue.TempFile("large.jpg");
@@ -149,6 +149,11 @@ namespace GlueRESTAPIClient.Tests
 
             Assert.Null(await client.project_thumbnail_update(GlueStandInFixture.PROJECT_ID, mGlue.TempFile("missing.jpg")));
             Assert.Equal(GlueRESTAPIClient.Properties.Resources.ERROR_THUMBNAIL_DOES_NOT_EXIST, client.LastError);
+
+            string empty = mGlue.TempFile("empty.jpg");
+            File.WriteAllBytes(empty, new byte[0]);
+            Assert.Null(await client.project_thumbnail_update(GlueStandInFixture.PROJECT_ID, empty));
+            Assert.Equal(GlueRESTAPIClient.Properties.Resources.ERROR_INVALID_CALL_PARAMETERS, client.LastError);
 
             Assert.Equal(before + 1, mGlue.RequestCount());
         }

@@ -75,7 +75,7 @@ namespace GlueRESTAPIClient.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid call parameters: a required parameter is missing..
+        ///   Looks up a localized string similar to Invalid call parameters: a required parameter or file is missing or empty..
         /// </summary>
         internal static string ERROR_INVALID_CALL_PARAMETERS {
             get {
